@@ -56,9 +56,8 @@ public class CharaPopupView : MonoBehaviour, IRecieverMessage {
 
 		int selectNum = (int)SystemManager.instance.bind["selectNum"];
 		int charaEvo = (int)SystemManager.instance.bind["charaEvo"];
-		// The displayed image always loads evolution 1 ("_1"), whatever charaEvo holds, while
-		// sharing uses charaEvo.
-		Img_Chara.GetComponent<ImageSetterAfterLoading>().path = "chara_popup/"+selectNum+"_"+1;
+		// The displayed image is the current evolution's, the same one that sharing uses.
+		Img_Chara.GetComponent<ImageSetterAfterLoading>().path = "chara_popup/"+selectNum+"_"+charaEvo;
 		Img_Chara.GetComponent<ImageSetterAfterLoading>().Load();
 
 		// Column 7 holds one name per evolution separated by '|'; charaEvo must not exceed the

@@ -69,6 +69,7 @@ public class FreeView : MonoBehaviour, IRecieverMessage {
 		Free1.SetActive(false);
 		Free2.SetActive(false);
 		Free3.SetActive(false);
+		Free4.SetActive(false);
 
 	}
 	
@@ -93,7 +94,6 @@ public class FreeView : MonoBehaviour, IRecieverMessage {
 
 		int num = wallOrders.Length;
 		// Only one to four entries change the buttons; any other count leaves them as they were.
-		// Free4 is not hidden in Start.
 		if(num == 1)
 		{
 			Free1.SetActive(true);
