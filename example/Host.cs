@@ -110,10 +110,14 @@ public static class Host {
 		while( !MainScreen.activeSelf ) {
 			EngineLoop.Frame();
 			if( LoadingScreen.activeSelf ) System.Console.WriteLine( Label( LoadingScreen, "Text_Mes" ) + " " + Label( LoadingScreen, "Text_Progress" )
-				+ " hearts:" + Object.FindObjectsOfType<Image>().Count( i => i.name.StartsWith( "Img_Heart" ) && i.enabled ) );
+				+ " hearts:" + Hearts() );
 		}
 		Frames();
 		System.Console.WriteLine( Screen() );
+	}
+
+	public static int Hearts () {
+		return Object.FindObjectsOfType<Image>().Count( i => i.name.StartsWith( "Img_Heart" ) && i.enabled );
 	}
 
 	public static string Label ( GameObject parent, string name ) {
