@@ -147,9 +147,13 @@ public static class Host {
 		}
 	}
 
+	public static string[] Screens () {
+		return MainScreen.transform.Cast<Transform>().Where( t => t.gameObject.activeSelf ).Select( t => t.name ).ToArray();
+	}
+
 	// The open screens, each active Text and shown image, and the effects on screen.
 	public static string Screen () {
-		string screen = "[" + string.Join( " ", MainScreen.transform.Cast<Transform>().Where( t => t.gameObject.activeSelf ).Select( t => t.name ) ) + "]";
+		string screen = "[" + string.Join( " ", Screens() ) + "]";
 		foreach( Text text in Object.FindObjectsOfType<Text>() ) {
 			screen += "\n  " + text.transform.parent.name + "/" + text.name + ": " + ( text.text ?? "" ).Replace( System.Environment.NewLine, " " );
 		}

@@ -35,7 +35,6 @@ public class GameTests {
 	static void Click ( string line ) { Host.Click( line ); }
 	static string Text ( string view, string name ) { return Host.Label( Host.MainScreen.FindDeep( view ), name ); }
 	static bool Active ( string name ) { return Host.MainScreen.FindDeep( name ).activeSelf; }
-	static string[] Screens () { return Host.MainScreen.transform.Cast<Transform>().Where( t => t.gameObject.activeSelf ).Select( t => t.name ).ToArray(); }
 	static int Count ( string text, string part ) { return text.Split( part ).Length - 1; }
 
 	// The server's answer changes: bind.csv as downloaded, one key replaced.
@@ -55,7 +54,7 @@ public class GameTests {
 	[Fact]
 	public void StartLoadsTheDataAndOpensTheMainScreenWithTheFirstTutorialMessage () {
 		Assert.False( Host.LoadingScreen.activeSelf );
-		Assert.Equal( new[]{ "MainView", "TutorialView" }, Screens() );
+		Assert.Equal( new[]{ "MainView", "TutorialView" }, Host.Screens() );
 		Assert.Equal( "ようこそ!敵をタップして対局しよう。", Text( "TutorialView", "Text_Title" ) );
 		Assert.Equal( 10, Directory.GetFiles( Application.persistentDataPath + "/chara_popup" ).Length );
 	}
@@ -151,13 +150,13 @@ public class GameTests {
 	[Fact]
 	public void ScreensOpenOnlyAfterTheFirstTutorialMessageIsClosed () {
 		Click( "MainController OnOpenView Bt_Shop IABView" );
-		Assert.Equal( new[]{ "MainView", "TutorialView" }, Screens() );
+		Assert.Equal( new[]{ "MainView", "TutorialView" }, Host.Screens() );
 		Assert.Contains( "Sound: se/cancel.mp3", log.ToString() );
 		Click( "MainController OnBackView Bt_Close" );
 		Click( "MainController OnOpenView Bt_Shop IABView" );
-		Assert.Equal( new[]{ "MainView", "ItemView", "IABView" }, Screens() );
+		Assert.Equal( new[]{ "MainView", "ItemView", "IABView" }, Host.Screens() );
 		Click( "MainController OnOpenView Bt_X NoSuchView" );
-		Assert.Equal( new[]{ "MainView" }, Screens() );
+		Assert.Equal( new[]{ "MainView" }, Host.Screens() );
 	}
 
 	[Fact]
@@ -165,9 +164,9 @@ public class GameTests {
 		SkipTutorial();
 		Click( "MainController OnOpenView Bt_Party PartyView" );
 		Click( "MainController OnOpenView Bt_Chara_2 CharaView" );
-		Assert.Equal( new[]{ "MainView", "PartyView", "CharaView" }, Screens() );
+		Assert.Equal( new[]{ "MainView", "PartyView", "CharaView" }, Host.Screens() );
 		Click( "MainController OnBackView Bt_Close" );
-		Assert.Equal( new[]{ "MainView", "PartyView" }, Screens() );
+		Assert.Equal( new[]{ "MainView", "PartyView" }, Host.Screens() );
 	}
 
 	[Fact]
@@ -237,7 +236,7 @@ public class GameTests {
 		File.WriteAllText( shot, "old" );
 		Click( "MainController OnOpenView Bt_Share ShareView" );
 		Assert.NotEqual( "old", File.ReadAllText( shot ) );
-		Assert.Equal( new[]{ "MainView", "ShareView" }, Screens() );
+		Assert.Equal( new[]{ "MainView", "ShareView" }, Host.Screens() );
 	}
 
 	[Fact]
