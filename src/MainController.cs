@@ -125,9 +125,11 @@ public class MainController : MonoBehaviour, IRecieverMessage {
 		}
 
 		var tapInterstitialMax = 0;
-		// If the parse fails, the out value is 0, so the check below passes and an ad shows on
-		// every tap.
-		int.TryParse( Server.GetBind( "tap_interstitial_cnt", 0 ), out tapInterstitialMax );
+		// If the server value is missing or not a number, the tap ad interval falls back to 5,
+		// like the footer's.
+		if( !int.TryParse( Server.GetBind( "tap_interstitial_cnt", 0 ), out tapInterstitialMax ) ) {
+			tapInterstitialMax = 5;
+		}
 
 		// The count goes up before the check, so with a maximum of 3 the ad shows on the 3rd tap
 		// and the count starts again from 0.
@@ -251,9 +253,10 @@ public class MainController : MonoBehaviour, IRecieverMessage {
 				SoundManager.instance.Play( "se/ok.mp3" );
 			break;
 			case "PartyView":
-				// TryParse overwrites the default of 5 with 0 when the value can't be read, which
-				// makes the ad show on every footer change.
-				int.TryParse( Server.GetBind( "trans_interstitial_cnt", 0 ), out interstitialMax );
+				// If the server value is missing or not a number, the default of 5 stays.
+				if( !int.TryParse( Server.GetBind( "trans_interstitial_cnt", 0 ), out interstitialMax ) ) {
+					interstitialMax = 5;
+				}
 				// The check runs before the increment at the end of this case. With a maximum of 5
 				// the first ad shows on the 6th footer switch. After that the count resets to 0
 				// and goes back to 1, so later ads come every 5 switches. PartyView, ItemView and
@@ -276,7 +279,9 @@ public class MainController : MonoBehaviour, IRecieverMessage {
 				SoundManager.instance.Play( "se/ok.mp3" );
 				break;
 			case "ItemView":
-				int.TryParse( Server.GetBind( "trans_interstitial_cnt", 0 ), out interstitialMax );
+				if( !int.TryParse( Server.GetBind( "trans_interstitial_cnt", 0 ), out interstitialMax ) ) {
+					interstitialMax = 5;
+				}
 				if( adCounterOnFooterButton >= interstitialMax ) {
 					if( AdManager.ins != null ) {
 						AdManager.ins.ShowInterstitial( "trans_inter", null );
@@ -295,7 +300,9 @@ public class MainController : MonoBehaviour, IRecieverMessage {
 				SoundManager.instance.Play( "se/ok.mp3" );
 				break;
 			case "StatusView":
-				int.TryParse( Server.GetBind( "trans_interstitial_cnt", 0 ), out interstitialMax );
+				if( !int.TryParse( Server.GetBind( "trans_interstitial_cnt", 0 ), out interstitialMax ) ) {
+					interstitialMax = 5;
+				}
 				if( adCounterOnFooterButton >= interstitialMax ) {
 					if( AdManager.ins != null ) {
 						AdManager.ins.ShowInterstitial( "trans_inter", null );

@@ -201,6 +201,13 @@ public class GameTests {
 			Click( "MainController OnTapDamage Img_Enemy" );
 			Assert.Equal( i / 2, Count( log.ToString(), "Ad: interstitial tap_inter" ) );
 		}
+		// Values that can't be read keep the interval at 5: no ad on the next switch or tap.
+		SetBind( "trans_interstitial_cnt", "" );
+		SetBind( "tap_interstitial_cnt", "" );
+		Click( "MainController OnOpenView Bt_Footer PartyView" );
+		Click( "MainController OnTapDamage Img_Enemy" );
+		Assert.Equal( 2, Count( log.ToString(), "Ad: interstitial trans_inter" ) );
+		Assert.Equal( 2, Count( log.ToString(), "Ad: interstitial tap_inter" ) );
 	}
 
 	[Fact]
