@@ -189,13 +189,11 @@ public class MainController : MonoBehaviour, IRecieverMessage {
 		// 初期化
 		View = new Dictionary<string, GameObject>(); 
 
-		int cnt = 0;
 		foreach ( Transform child in this.transform ) {
 			// Dictionary.Add throws if two children share a name. Every child starts hidden except
 			// MainView.
 			View.Add( child.gameObject.name, child.gameObject );
 			child.gameObject.SetActive( false );
-			cnt++;
 		}
 		View[ "MainView" ].SetActive( true );
 		Img_Enemy = transform.FindDeep( "Img_Enemy" );

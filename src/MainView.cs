@@ -154,24 +154,7 @@ public class MainView : MonoBehaviour, IRecieverMessage{
 		int nowStage = (App.loopcnt % (App.stagedata.GetLength(0)-1)) + 1;
 		string imagepath = string.Empty + nowStage + "chara";
 
-		int tmp = 0;
-
-		tmp = App.enemyID;
-
-		// This remapped tmp is not used below.
-		if (0 <= tmp && tmp <= 4) {
-			tmp = 1;
-		} else if (tmp == 5) {
-			tmp = 5;
-		} else if (6 <= tmp && tmp <= 7) {
-			tmp = 1;
-		} else {
-			tmp = 8;
-		}
-
-
-		string imagepath2 = imagepath + App.enemyID;
-		string imagepath3 = imagepath + App.enemyID;
+		string enemyImagePath = imagepath + App.enemyID;
 
 		// Enemies 9 and 10 use a longer damage frame and a multi-frame destroy sequence; the
 		// repeated "_3_4" entries hold the final frame longer at the 0.4 s interval.
@@ -180,29 +163,29 @@ public class MainView : MonoBehaviour, IRecieverMessage{
 			//"asprite"で画像を動かす命令。そのあとの数字や文字列は画像のファイル名。
 			string[] normalCommands = {
 				"interval,0.05",
-				"asprite," + imagepath2 + "_1_1"
+				"asprite," + enemyImagePath + "_1_1"
 			};
 
 			string[] damageCommands = {
 				"interval,0.1",
-				"asprite," + imagepath2 + "_2_1",
+				"asprite," + enemyImagePath + "_2_1",
 				"change,Normal"
 			};
 
 			string[] destroyCommands ={
 				"interval,0.4",
-				"asprite," + imagepath3 + "_3_1",
-				"asprite," + imagepath3 + "_3_2",
-				"asprite," + imagepath3 + "_3_2",
-				"asprite," + imagepath3 + "_3_3",
-				"asprite," + imagepath3 + "_3_3",
-				"asprite," + imagepath3 + "_3_4",
-				"asprite," + imagepath3 + "_3_4",
-				"asprite," + imagepath3 + "_3_4",
-				"asprite," + imagepath3 + "_3_4",
-				"asprite," + imagepath3 + "_3_4",
-				"asprite," + imagepath3 + "_3_4",
-				"asprite," + imagepath3 + "_3_4"
+				"asprite," + enemyImagePath + "_3_1",
+				"asprite," + enemyImagePath + "_3_2",
+				"asprite," + enemyImagePath + "_3_2",
+				"asprite," + enemyImagePath + "_3_3",
+				"asprite," + enemyImagePath + "_3_3",
+				"asprite," + enemyImagePath + "_3_4",
+				"asprite," + enemyImagePath + "_3_4",
+				"asprite," + enemyImagePath + "_3_4",
+				"asprite," + enemyImagePath + "_3_4",
+				"asprite," + enemyImagePath + "_3_4",
+				"asprite," + enemyImagePath + "_3_4",
+				"asprite," + enemyImagePath + "_3_4"
 			};
 
 			Img_Enemy_Anim["Normal"].command =  normalCommands;
@@ -218,19 +201,19 @@ public class MainView : MonoBehaviour, IRecieverMessage{
 			//"asprite"で画像を動かす命令。そのあとの数字や文字列は画像のファイル名。
 			string[] normalCommands = {
 				"interval,0.05",
-				"asprite," + imagepath2 + "_1_1"
+				"asprite," + enemyImagePath + "_1_1"
 			};
 
 			string[] damageCommands = {
 				"interval,0.5",
-				"asprite," + imagepath2 + "_2_1",
+				"asprite," + enemyImagePath + "_2_1",
 				"change,Normal"
 			};
 
 			// Other enemies reuse their normal frame for destroy.
 			string[] destroyCommands ={
 				"interval,0.1",
-				"asprite," + imagepath3 + "_1_1"
+				"asprite," + enemyImagePath + "_1_1"
 			};
 
 			Img_Enemy_Anim["Normal"].command =  normalCommands;
