@@ -123,9 +123,9 @@ public class MainView : MonoBehaviour, IRecieverMessage{
 		else
 		{
 			// The gauge fills as damage grows, e.g. HP 25 of 100 gives 0.75.
-			float enemyHP = (float) (1d - App.enemyHP / App.EnemyMAXHP);
-			enemyHP = Mathf.Clamp01(enemyHP);
-			uiImg_Gage.fillAmount = enemyHP;
+			float gageFill = (float) (1d - App.enemyHP / App.EnemyMAXHP);
+			gageFill = Mathf.Clamp01(gageFill);
+			uiImg_Gage.fillAmount = gageFill;
 		}
 
 		uiText_HP.text = string.Empty+App.FormatDoubleUnit(App.EnemyMAXHP - App.enemyHP) + "/" + App.FormatDoubleUnit(App.EnemyMAXHP);
