@@ -61,12 +61,12 @@ public class CharaPopupView : MonoBehaviour, IRecieverMessage {
 		Img_Chara.GetComponent<ImageSetterAfterLoading>().Load();
 
 		// Column 7 holds one name per evolution separated by '|'; charaEvo must not exceed the
-		// number of entries or s[charaEvo-1] throws.
-		string[] s=App.chara[selectNum-1][7].Split('|');
+		// number of entries or evoNames[charaEvo-1] throws.
+		string[] evoNames=App.chara[selectNum-1][7].Split('|');
 
 		long num=App.charaNum[selectNum-1];
 
-		uiText_Title.text=s[charaEvo-1]+" LV."+num;
+		uiText_Title.text=evoNames[charaEvo-1]+" LV."+num;
 		uiText_Detail.text=App.Rep(App.chara[selectNum-1][8]);
 		// Character 1 is shown with tap power; every other character shows its own per-second
 		// damage.

@@ -21,14 +21,14 @@ public class FreeView : MonoBehaviour, IRecieverMessage {
 		{
 
 			// Button names must look like "X_Y_N", where N is the 1-based slot into wallOrders.
-			string[] s = sender.name.Split('_');
-			if(s.Length < 3)
+			string[] nameParts = sender.name.Split('_');
+			if(nameParts.Length < 3)
 			{
 				return;
 			}
 
 			int i = 0;
-			int.TryParse(s[2],out i);
+			int.TryParse(nameParts[2],out i);
 
 			// A name whose number fails to parse leaves i at 0, and wallOrders[-1] then throws;
 			// wallOrders is also null until Update has seen a non-empty order.

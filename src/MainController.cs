@@ -320,11 +320,11 @@ public class MainController : MonoBehaviour, IRecieverMessage {
 				break;
 			case "CharaView":
 				View[ "MainView" ].SetActive( true );
-				// The sender's parent name must contain an underscore, or oj[1] throws. A number
-				// that won't parse leaves j at 0.
-				string[] oj = sender.transform.parent.name.Split('_');
+				// The sender's parent name must contain an underscore, or nameParts[1] throws. A
+				// number that won't parse leaves j at 0.
+				string[] nameParts = sender.transform.parent.name.Split('_');
 				int j = 0;
-				int.TryParse( oj[1], out j );
+				int.TryParse( nameParts[1], out j );
 
 				// キャラ表示画面へ遷移
 				int evo = App.JudgeCharaEvo( j );
